@@ -559,11 +559,10 @@ public class View : MonoBehaviour
             }
             catch
             {
-                // This handler is where the folder menu is switched on and the first cover load is
-                // started.
-                Menu_folder = true;
-                image_set();
+                // A bad folder element ends the loop here; the menu shows the folders read before it.
             }
+            Menu_folder = true;
+            image_set();
         }
     }
 
