@@ -70,7 +70,7 @@ namespace UnityEngine
                 foreach (MonoBehaviour b in behaviours) { Call(b, "Update"); }
                 foreach (Invocation invocation in invokes.ToArray())
                 {
-                    if (invocation.time > now || !invokes.Contains(invocation)) { continue; }
+                    if (invocation.time > now) { continue; }
                     if (invocation.repeat < 0) { invokes.Remove(invocation); }
                     else { invocation.time += invocation.repeat; }
                     Call(invocation.target, invocation.method);

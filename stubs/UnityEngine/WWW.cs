@@ -22,7 +22,7 @@ namespace UnityEngine
             Task.Run(() =>
             {
                 try { bytes = url.StartsWith("http") ? client.GetByteArrayAsync(url).Result : File.ReadAllBytes(url); }
-                catch { bytes = new byte[0]; }
+                catch { }
                 finished = true;
             });
         }
