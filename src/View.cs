@@ -138,7 +138,7 @@ public class View : MonoBehaviour
                 exit = true;
                 EtceteraAndroid.askForReviewNow("Please rate Anime Art Wallpapers ANIMPIC!", "It will really make me happy if you do...");
             }
-            else if(image_privew && www.progress*100 == 100)
+            else if(image_privew && www != null && www.progress*100 == 100)
             {
                 System.GC.Collect();
                 Destroy(home);
@@ -155,7 +155,7 @@ public class View : MonoBehaviour
                 StartCoroutine(Load1(list[image_count]));
             }
 
-        }else if (Input.GetKeyDown(KeyCode.RightArrow) && image_count < list.Length - 1)
+        }else if (Input.GetKeyDown(KeyCode.RightArrow) && list != null && image_count < list.Length - 1)
         {
             image_count++;
             file_name = "" + GetFileName(list[image_count]);
@@ -251,6 +251,9 @@ public class View : MonoBehaviour
                 if (GUI.Button(new Rect(251, 140, 1418, 800), string.Empty, text) && !position_set)
                 {
                     Destroy(home);
+                    // The last folder's finished request is dropped, so the view waits for this
+                    // folder's list and first image.
+                    www = null;
                     select_name_folder = folder[pos + now_col].ToString();
                     StartCoroutine(Folder_Load(folder_link[pos + now_col].ToString()));
                     image_count = 0;
@@ -484,9 +487,10 @@ public class View : MonoBehaviour
     {
         WWW www = new WWW(url); LodString += "+++" + www + "Folder_Count";
         yield return www;
-        // The count file must hold a bare integer; int.Parse throws on anything else, and then
-        // start is never set and the config is never read.
-        Lenght_pack = int.Parse(www.data);
+        // A failed download or anything but a bare integer keeps Lenght_pack; the config is read
+        // anyway, and its count_pic sets the length.
+        int count;
+        if (int.TryParse(www.data, out count)) { Lenght_pack = count; }
         // LoadConfig runs from Update on the next frame, not here, because start is only a flag
         // for it.
         start = true; LodString += "+++" + start;
@@ -497,11 +501,10 @@ public class View : MonoBehaviour
         pic_www = new WWW(url); LodString += "+++" + url + "Folder_Load";
         yield return pic_www;
         LodString += "+++" + pic_www.data.ToString();
-        // One URL per line. A trailing newline leaves an empty final entry, which still counts
-        // toward list.Length.
-        list = pic_www.data.ToString().Split('\n');
+        // One URL per line; LF or CRLF, and empty lines are skipped.
+        list = pic_www.data.ToString().Split(new[] { '\r', '\n' }, StringSplitOptions.RemoveEmptyEntries);
 
-        list_name = pic_www.data.ToString().Split('\n');
+        list_name = pic_www.data.ToString().Split(new[] { '\r', '\n' }, StringSplitOptions.RemoveEmptyEntries);
         // The preview opens on the first image; image_count was reset to 0 by the caller.
         StartCoroutine(Load1(list[0]));
     }
@@ -590,9 +593,9 @@ public class View : MonoBehaviour
         while (!encoder.isDone) { break; }
 
         string folderName =  Application.persistentDataPath + "/AnimPic";
-        // The name uses only a 12-hour clock time, so it repeats twice a day. File.WriteAllBytes
-        // overwrites any file with the same name.
-        string path = Path.Combine(folderName, System.DateTime.Now.ToString("hh-mm-ss")+".jpg");
+        // The name holds the date and the 24-hour time to the millisecond, so saves do not overwrite
+        // each other.
+        string path = Path.Combine(folderName, System.DateTime.Now.ToString("yyyy-MM-dd-HH-mm-ss-fff")+".jpg");
         
         LodString += "+++" + path;
 

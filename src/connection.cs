@@ -50,9 +50,9 @@ public class connection : MonoBehaviour
             Invoke("next", 0.2f);
         }
         // Invoke is re-queued on every OnGUI call. The first queued call quits after 5 s, or loads
-        // "Slide" after 3 s, unless the state flips first.
+        // "Slide" after 3 s; a connection that comes back cancels the queued quit.
         if (!connect) {GUI.Box(new Rect(890, 720, 200, 200), "No Connection...\nPlease check the connection...", text);Invoke("app_quit",5f);}
-        else{GUI.Box(new Rect(890, 720, 200, 200), "Connecting...", text);Invoke("level_new",3f);}
+        else{GUI.Box(new Rect(890, 720, 200, 200), "Connecting...", text);CancelInvoke("app_quit");Invoke("level_new",3f);}
         
     }
 

@@ -83,14 +83,34 @@ public class GalleryTests : IClassFixture<GalleryServer>
     }
 
     [Fact]
+    public void SplashThatWasOfflineOpensTheGalleryWhenTheNetworkComesBack()
+    {
+        // The program runs in a network namespace of its own; 3 s after "No Connection..." it gets
+        // an interface, so the gallery would open after the 5 s quit that was queued offline.
+        ProcessStartInfo start = new ProcessStartInfo("unshare", "-n dotnet " + typeof(Program).Assembly.Location)
+            { RedirectStandardInput = true, RedirectStandardOutput = true };
+        start.Environment["XDG_DATA_HOME"] = Directory.CreateDirectory(data).FullName;
+        using Process app = Process.Start(start);
+        app.StandardInput.Write("wait 10\n");
+        app.StandardInput.Close();
+        Assert.StartsWith("screen: No Connection...", app.StandardOutput.ReadLine());
+        Thread.Sleep(3000);
+        Process.Start("nsenter", "-t " + app.Id + " -n sh -c \"ip link add v0 type veth peer name v1 && ip link set v0 up && ip link set v1 up\"").WaitForExit();
+        string output = app.StandardOutput.ReadToEnd();
+        InOrder(output, "screen: Connecting...", "EtceteraAndroid.initTTS");
+        Assert.DoesNotContain("quit", output);
+    }
+
+    [Fact]
     public void GalleryLoadShowsTheFirstFolder()
     {
         Assert.Contains("screen: Sky | Pic: 3\n", Run(ToMenu));
     }
 
     [Fact]
-    public void AFolderWithoutANameEndsTheListButTheMenuShowsTheFoldersBeforeIt()
+    public void WithoutACountFileAndWithAFolderWithoutANameTheMenuShowsTheFoldersBeforeIt()
     {
+        // tests/bad has no count.txt: gallery.xml's count_pic gives the length.
         string output = Run(ToMenu, Path.Combine(GalleryServer.Root, "tests", "bad") + "/");
         Assert.Equal("screen: Kept | Pic: 3", LastScreen(output));
     }
@@ -105,8 +125,12 @@ public class GalleryTests : IClassFixture<GalleryServer>
     [Fact]
     public void OpeningAFolderShowsItsFirstImageAndLogsTheScreens()
     {
-        string output = Run(OpenFolder);
-        InOrder(output, "GoogleAnalytics.LogScreen Sky\n", "GoogleAnalytics.LogScreen Sky Image: ", "screen: Sky - 1/3 | Size: 64x48 pixel");
+        string output = Run(OpenFolder + "key Escape\nwait 1\nclick 1800 500\nwait 1\nclick 900 500\nwait 2\n");
+        InOrder(output, "GoogleAnalytics.LogScreen Sky\n", "GoogleAnalytics.LogScreen Sky Image: ", "screen: Sky - 1/3 | Size: 64x48 pixel",
+            "GoogleAnalytics.LogScreen Sea\n", "screen: Sea - 1/2 | Size: 40x30 pixel");
+        // The second folder waits for its own list; the first folder's finished request is not read.
+        Assert.DoesNotContain("Sea - 1/3", output);
+        Assert.DoesNotContain("Exception", output);
     }
 
     [Fact]

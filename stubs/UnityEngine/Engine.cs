@@ -19,6 +19,7 @@ namespace UnityEngine
     {
         public void Invoke(string methodName, float time) { Player.Invoke(this, methodName, time, -1); }
         public void InvokeRepeating(string methodName, float time, float repeatRate) { Player.Invoke(this, methodName, time, repeatRate); }
+        public void CancelInvoke(string methodName) { Player.CancelInvoke(this, methodName); }
         public void StartCoroutine(IEnumerator routine) { Player.StartCoroutine(this, routine); }
         public void StopAllCoroutines() { Player.StopCoroutines(this); }
         public static void print(object message) { Debug.Log(message); }

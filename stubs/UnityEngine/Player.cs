@@ -140,6 +140,11 @@ namespace UnityEngine
             invokes.Add(new Invocation { target = target, method = method, time = Time.time + time, repeat = repeat });
         }
 
+        internal static void CancelInvoke(MonoBehaviour target, string method)
+        {
+            invokes.RemoveAll(invocation => invocation.target == target && invocation.method == method);
+        }
+
         internal static void StartCoroutine(MonoBehaviour owner, IEnumerator body)
         {
             Routine routine = new Routine { owner = owner, body = body };
