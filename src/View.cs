@@ -2,9 +2,7 @@ using UnityEngine;
 using System.Collections;
 using System.IO;
 using System;
-using System.Text;
 using System.Xml;
-using System.Linq;
 
 public class View : MonoBehaviour
 {
@@ -112,7 +110,7 @@ public class View : MonoBehaviour
         
         // nowCountSet is 1-based: a value of 1 picks countString[0], and 0 would throw
         // IndexOutOfRangeException.
-        string nlStr = countString[nowCountSet-1].ToString();
+        string nlStr = countString[nowCountSet-1];
         LodString += "+++" + nlStr + "folder";
         StartCoroutine(Folder_Count(nlStr));
         EtceteraAndroid.initTTS();
@@ -133,14 +131,14 @@ public class View : MonoBehaviour
             Invoke("Button_Set", 0.2f);
             if (Menu_folder)
             {
-                System.GC.Collect();
+                GC.Collect();
                 Destroy(home);
                 exit = true;
                 EtceteraAndroid.askForReviewNow("Please rate Anime Art Wallpapers ANIMPIC!", "It will really make me happy if you do...");
             }
             else if(image_privew && www != null && www.progress*100 == 100)
             {
-                System.GC.Collect();
+                GC.Collect();
                 Destroy(home);
                 Menu_folder = true;
                 image_privew = false;
@@ -151,14 +149,14 @@ public class View : MonoBehaviour
             if (image_count > 0)
             {
                 image_count--;
-                file_name = "" + GetFileName(list[image_count]);
+                file_name = GetFileName(list[image_count]);
                 StartCoroutine(Load1(list[image_count]));
             }
 
         }else if (Input.GetKeyDown(KeyCode.RightArrow) && list != null && image_count < list.Length - 1)
         {
             image_count++;
-            file_name = "" + GetFileName(list[image_count]);
+            file_name = GetFileName(list[image_count]);
             StartCoroutine(Load1(list[image_count]));   
         }
 
@@ -176,7 +174,7 @@ public class View : MonoBehaviour
             alpha = 1; alpha_time = Time.time + 2;
         }
 
-        if ((Input.GetKeyDown(KeyCode.Menu) || Input.GetKeyDown(KeyCode.B)) == true)
+        if (Input.GetKeyDown(KeyCode.Menu) || Input.GetKeyDown(KeyCode.B))
         {
 
             if (!menu_open)
@@ -235,7 +233,7 @@ public class View : MonoBehaviour
         GUI.DrawTexture(new Rect(0, 0, 1920, 1080), bg);
         if (home != null){GUI.DrawTexture(new Rect(0, 0, 1920, 1080), home, ScaleMode.ScaleToFit);}
         
-        if (Menu_folder == true)
+        if (Menu_folder)
         {
             home = null;
                 row_count = 0;
@@ -260,12 +258,12 @@ public class View : MonoBehaviour
                     Menu_folder = false;
                     image_privew = true;
 
-                    if (GoogleAnalytics.instance){GoogleAnalytics.instance.LogScreen(folder[pos + now_col].ToString());}
+                    if (GoogleAnalytics.instance){GoogleAnalytics.instance.LogScreen(folder[pos + now_col]);}
                 }
 
                 if (pos + now_col < folder.Length)
                 {
-                    if (GUI.Button(new Rect(251, 900, 1418, 80), string.Empty + folder[pos + now_col].ToString(), title_folder)){}
+                    if (GUI.Button(new Rect(251, 900, 1418, 80), folder[pos + now_col].ToString(), title_folder)){}
 
                     // Drawing is guarded by the index check so the label never reads past the end
                     // of folder.
@@ -275,13 +273,13 @@ public class View : MonoBehaviour
             else if (exit)
             {
                 GUI.Box(new Rect(251, 140, 1418, 800), string.Empty, text);
-                GUI.Box(new Rect(251, 900, 1418, 80), string.Empty + folder[pos + now_col].ToString(), title_folder);
+                GUI.Box(new Rect(251, 900, 1418, 80), folder[pos + now_col].ToString(), title_folder);
                 GUI.Box(new Rect(900, 480, 760, 80), "Pic: " + folder_img_count[pos + now_col], text_img);
             }
             else if(menu_open && pos + now_col < folder.Length)
             {
                 GUI.Box(new Rect(400, 335, 760, 410), string.Empty, text);
-                GUI.Box(new Rect(400, 750, 760, 80), string.Empty + folder[pos + now_col].ToString(), title_folder);
+                GUI.Box(new Rect(400, 750, 760, 80), folder[pos + now_col].ToString(), title_folder);
             }
 
             GUI.color = new Color(GUI.color.r, GUI.color.g, GUI.color.b, 0.9f);
@@ -362,7 +360,7 @@ public class View : MonoBehaviour
                         if (image_count > 0)
                         {
                             image_count--;
-                            file_name = "" + GetFileName(list[image_count]);
+                            file_name = GetFileName(list[image_count]);
                             StartCoroutine(Load1(list[image_count]));
                             alpha = 0;
                         }
@@ -372,7 +370,7 @@ public class View : MonoBehaviour
                         if (image_count < list.Length - 1)
                         {
                             image_count++;
-                            file_name = "" + GetFileName(list[image_count]);
+                            file_name = GetFileName(list[image_count]);
                             StartCoroutine(Load1(list[image_count]));
                             alpha = 0;
                         }
@@ -386,7 +384,7 @@ public class View : MonoBehaviour
                         Invoke("save_start", 0.3f);
                     }
 
-                    GUI.Box(new Rect(20, 30, 400, 60), "" + select_name_folder + " - " + (image_count + 1) + "/" + list.Length, text_title);
+                    GUI.Box(new Rect(20, 30, 400, 60), select_name_folder + " - " + (image_count + 1) + "/" + list.Length, text_title);
 
                     GUI.Box(new Rect(1300, 30, 400, 60), "Size: " + home.width + "x" + home.height + " pixel", size);
                 }
@@ -418,7 +416,7 @@ public class View : MonoBehaviour
         }
 
         GUI.color = new Color(GUI.color.r, GUI.color.g, GUI.color.b, 1);
-        if (exit == true)
+        if (exit)
         {
             text_new.alignment = TextAnchor.MiddleCenter;
             text_new.fontSize = 40;
@@ -455,17 +453,17 @@ public class View : MonoBehaviour
         // bar and the 1.0 checks always follow the latest request.
         www = new WWW(url); LodString += "+++" + www + "Load1";
         yield return www;
-        System.GC.Collect();
+        GC.Collect();
         // The previous full-size texture is destroyed before it is replaced, so textures do not
         // pile up while the user browses images.
         Destroy(home);
         home = www.texture;
 
         // The ".jpg" extension is stripped only for the analytics screen name.
-        file_name = "" + GetFileName(list[image_count]).Replace(".jpg", "");
+        file_name = GetFileName(list[image_count]).Replace(".jpg", "");
         if (GoogleAnalytics.instance){GoogleAnalytics.instance.LogScreen(folder[pos + now_col].ToString() + " Image: " + file_name);}
 
-        System.GC.Collect();
+        GC.Collect();
     }
     
     IEnumerator Folder_Image(string url)
@@ -480,7 +478,7 @@ public class View : MonoBehaviour
         folder_image_count += 1;
         folder_loader = image_www.progress;
         image_set();
-        System.GC.Collect();
+        GC.Collect();
     }
 
     IEnumerator Folder_Count(string url)
@@ -500,11 +498,11 @@ public class View : MonoBehaviour
     {
         pic_www = new WWW(url); LodString += "+++" + url + "Folder_Load";
         yield return pic_www;
-        LodString += "+++" + pic_www.data.ToString();
+        LodString += "+++" + pic_www.data;
         // One URL per line; LF or CRLF, and empty lines are skipped.
-        list = pic_www.data.ToString().Split(new[] { '\r', '\n' }, StringSplitOptions.RemoveEmptyEntries);
+        list = pic_www.data.Split(new[] { '\r', '\n' }, StringSplitOptions.RemoveEmptyEntries);
 
-        list_name = pic_www.data.ToString().Split(new[] { '\r', '\n' }, StringSplitOptions.RemoveEmptyEntries);
+        list_name = pic_www.data.Split(new[] { '\r', '\n' }, StringSplitOptions.RemoveEmptyEntries);
         // The preview opens on the first image; image_count was reset to 0 by the caller.
         StartCoroutine(Load1(list[0]));
     }
@@ -595,7 +593,7 @@ public class View : MonoBehaviour
         string folderName =  Application.persistentDataPath + "/AnimPic";
         // The name holds the date and the 24-hour time to the millisecond, so saves do not overwrite
         // each other.
-        string path = Path.Combine(folderName, System.DateTime.Now.ToString("yyyy-MM-dd-HH-mm-ss-fff")+".jpg");
+        string path = Path.Combine(folderName, DateTime.Now.ToString("yyyy-MM-dd-HH-mm-ss-fff")+".jpg");
         
         LodString += "+++" + path;
 
