@@ -106,7 +106,7 @@ public class View : MonoBehaviour
         menu_pos = 1920;
         menu_pos_B = 1920;
         now_col = 0;
-        Screen.sleepTimeout = -1; alpha = 1;
+        Screen.sleepTimeout = SleepTimeout.NeverSleep; alpha = 1;
         
         // nowCountSet is 1-based: a value of 1 picks countString[0], and 0 would throw
         // IndexOutOfRangeException.
