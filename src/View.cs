@@ -59,7 +59,7 @@ public class View : MonoBehaviour
     private TextAsset xmlAsset;
 
     private bool Menu_folder;
-    private bool image_privew;
+    private bool image_preview;
     private int row_count, cow_count;
     private float alpha, alpha_time;
     private float load_width;
@@ -110,9 +110,9 @@ public class View : MonoBehaviour
         
         // nowCountSet is 1-based: a value of 1 picks countString[0], and 0 would throw
         // IndexOutOfRangeException.
-        string nlStr = countString[nowCountSet-1];
-        LodString += "+++" + nlStr + "folder";
-        StartCoroutine(Folder_Count(nlStr));
+        string countUrl = countString[nowCountSet-1];
+        LodString += "+++" + countUrl + "folder";
+        StartCoroutine(Folder_Count(countUrl));
         EtceteraAndroid.initTTS();
     }
     void Update()
@@ -136,12 +136,12 @@ public class View : MonoBehaviour
                 exit = true;
                 EtceteraAndroid.askForReviewNow("Please rate Anime Art Wallpapers ANIMPIC!", "It will really make me happy if you do...");
             }
-            else if(image_privew && www != null && www.progress*100 == 100)
+            else if(image_preview && www != null && www.progress*100 == 100)
             {
                 GC.Collect();
                 Destroy(home);
                 Menu_folder = true;
-                image_privew = false;
+                image_preview = false;
             }
         }
         if (Input.GetKeyDown(KeyCode.LeftArrow))
@@ -150,14 +150,14 @@ public class View : MonoBehaviour
             {
                 image_count--;
                 file_name = GetFileName(list[image_count]);
-                StartCoroutine(Load1(list[image_count]));
+                StartCoroutine(Image_Load(list[image_count]));
             }
 
         }else if (Input.GetKeyDown(KeyCode.RightArrow) && list != null && image_count < list.Length - 1)
         {
             image_count++;
             file_name = GetFileName(list[image_count]);
-            StartCoroutine(Load1(list[image_count]));   
+            StartCoroutine(Image_Load(list[image_count]));   
         }
 
         if (www != null)
@@ -167,7 +167,7 @@ public class View : MonoBehaviour
             load_width = 19.2f * (www.progress * 100);
         }
 
-        if (Input.GetMouseButtonDown(0) && image_privew)
+        if (Input.GetMouseButtonDown(0) && image_preview)
         {
             // A tap restores full opacity of the overlay and holds it for 2 s before fading
             // resumes.
@@ -256,7 +256,7 @@ public class View : MonoBehaviour
                     StartCoroutine(Folder_Load(folder_link[pos + now_col].ToString()));
                     image_count = 0;
                     Menu_folder = false;
-                    image_privew = true;
+                    image_preview = true;
 
                     if (GoogleAnalytics.instance){GoogleAnalytics.instance.LogScreen(folder[pos + now_col]);}
                 }
@@ -333,7 +333,7 @@ public class View : MonoBehaviour
             if (GUI.Button(new Rect(menu_pos + 80, 120 + 320 + 320, 200, 200), site, string.Empty)) { Application.OpenURL("http://wallpaper-gallery.example/"); }
         }
 
-        if (image_privew)
+        if (image_preview)
         {
             if (www != null)
             {
@@ -361,7 +361,7 @@ public class View : MonoBehaviour
                         {
                             image_count--;
                             file_name = GetFileName(list[image_count]);
-                            StartCoroutine(Load1(list[image_count]));
+                            StartCoroutine(Image_Load(list[image_count]));
                             alpha = 0;
                         }
                     }
@@ -371,7 +371,7 @@ public class View : MonoBehaviour
                         {
                             image_count++;
                             file_name = GetFileName(list[image_count]);
-                            StartCoroutine(Load1(list[image_count]));
+                            StartCoroutine(Image_Load(list[image_count]));
                             alpha = 0;
                         }
                     }
@@ -447,11 +447,11 @@ public class View : MonoBehaviour
         }
     }
 
-    IEnumerator Load1(string url)
+    IEnumerator Image_Load(string url)
     {
         // www is shared with OnGUI and Update. Starting a new load replaces it, so the progress
         // bar and the 1.0 checks always follow the latest request.
-        www = new WWW(url); LodString += "+++" + www + "Load1";
+        www = new WWW(url); LodString += "+++" + www + "Image_Load";
         yield return www;
         GC.Collect();
         // The previous full-size texture is destroyed before it is replaced, so textures do not
@@ -504,7 +504,7 @@ public class View : MonoBehaviour
 
         list_name = pic_www.data.Split(new[] { '\r', '\n' }, StringSplitOptions.RemoveEmptyEntries);
         // The preview opens on the first image; image_count was reset to 0 by the caller.
-        StartCoroutine(Load1(list[0]));
+        StartCoroutine(Image_Load(list[0]));
     }
     void LoadConfig()
     {
