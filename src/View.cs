@@ -588,8 +588,6 @@ public class View : MonoBehaviour
         // create our encoder for the texture
         JPGEncoder encoder = new JPGEncoder(home, 100);
 
-        while (!encoder.isDone) { break; }
-
         string folderName =  Application.persistentDataPath + "/AnimPic";
         // The name holds the date and the 24-hour time to the millisecond, so saves do not overwrite
         // each other.

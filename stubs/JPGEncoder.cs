@@ -1,12 +1,11 @@
 // Replacement of the outside JPEG encoder script (JPGEncoder): the constructor encodes the
-// texture's RGBA pixels with StbImageWriteSharp, so the work is done when it returns.
+// texture's RGBA pixels with StbImageWriteSharp, so the bytes are ready when it returns.
 using System.IO;
 using StbImageWriteSharp;
 using UnityEngine;
 
 public class JPGEncoder
 {
-    public bool isDone;
     byte[] bytes;
 
     public JPGEncoder(Texture2D texture, float quality)
@@ -16,7 +15,6 @@ public class JPGEncoder
             new ImageWriter().WriteJpg(texture.pixels, texture.width, texture.height, ColorComponents.RedGreenBlueAlpha, stream, (int)quality);
             bytes = stream.ToArray();
         }
-        isDone = true;
     }
 
     public byte[] GetBytes()
